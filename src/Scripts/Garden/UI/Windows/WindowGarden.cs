@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using CyreLor.FARM;
+using CyreLor.FARM.UI.MB;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -77,11 +78,5 @@ namespace CyreLor.UI.FARM
                     break;
             }
         }
-    }
-
-    public enum GardenMode
-    {
-        None,
-        AddPlants
     }
 }

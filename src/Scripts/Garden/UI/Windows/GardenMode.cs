@@ -1,0 +1,8 @@
+namespace CyreLor.FARM.UI.MB
+{
+    public enum GardenMode
+    {
+        Income,
+        AddPlants
+    }
+}
