@@ -61,6 +61,8 @@ public class Host
 		if(words.Length == 0)
 			return;
 		var args = words.Skip(2).Select(Argument).ToArray();
+		if(words[0] == "show")
+			Engine.Frame();
 		switch(words[0])
 		{
 			case "send":
