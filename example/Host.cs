@@ -70,10 +70,10 @@ public class Host
 				break;
 			case "click":
 				var button = UI.Find(words[1]).GetComponent<Button>();
-				if(button.interactable)
+				if(button.interactable && button.gameObject.activeInHierarchy)
 					button.onClick.Invoke();
 				else
-					Console.WriteLine(words[1] + " is not interactable");
+					Console.WriteLine(words[1] + " is not interactable or not shown");
 				break;
 			case "item":
 				Enum.Parse<UIItemType>(words[1]).Create(UI, args);
