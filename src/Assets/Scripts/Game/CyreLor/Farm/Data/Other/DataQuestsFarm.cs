@@ -187,9 +187,9 @@ namespace CyreLor.FARM
 
 			((ReferenceRewardUniversal)activeGrade.Rewards.Items[0]).Amount = gems[slot];
 			((ReferenceRewardUniversal)activeGrade.Rewards.Items[1]).Amount = exp[slot];
-			// The target is the resource's current value plus the rolled amount, so progress
-			// counts from activation; on reload the bare amount is restored instead.
-			activeGrade.Amount = quest.Reference.DataResource.Value + amount;
+			// The target is the rolled amount, as a reload restores it; progress counts from
+			// activation, as the quest measures it from its LastAmount.
+			activeGrade.Amount = amount;
 
 			Debug.LogFormat("QUEST {0} gems;  {1} exp;  {2} amount;  {3} lastAmount", gems[slot], exp[slot], amount, quest.LastAmount);
 
