@@ -133,6 +133,12 @@ public class SlotTests
 			gold = game.Resource("gold").Value;
 			Assert.True(slots.CollectIdleIncome(game.Profile, IdleIncomeCollectType.Ads));
 			Assert.Equal(gold + 20, game.Resource("gold").Value);
+
+			game.Run("send SiloReceived");
+			wheat.LastCollectedTS -= 30;
+			game.Restart();
+			Assert.True(game.Datas<DataSlotsFarm>(ReferenceType.Slots).IncomeIdle >= 20);
+			Assert.True(game.Active("WindowBackground/siloMoneyIcon"));
 		}
 	}
 
