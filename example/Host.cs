@@ -51,7 +51,16 @@ public class Host
 		var host = new Host(profile);
 		string line;
 		while((line = Console.ReadLine()) != null)
-			host.Run(line);
+		{
+			try
+			{
+				host.Run(line);
+			}
+			catch(Exception e)
+			{
+				Console.WriteLine(line + ": " + e.GetBaseException().Message);
+			}
+		}
 		ExtensionsBase.Instance<Profile>(StaticType.ProfileCommon).Save();
 	}
 
