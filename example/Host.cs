@@ -70,8 +70,6 @@ public class Host
 		if(words.Length == 0)
 			return;
 		var args = words.Skip(2).Select(Argument).ToArray();
-		if(words[0] == "show")
-			Engine.Frame();
 		switch(words[0])
 		{
 			case "send":
@@ -91,6 +89,7 @@ public class Host
 				Wait(double.Parse(words[1], CultureInfo.InvariantCulture));
 				break;
 			case "show":
+				Engine.Frame();
 				Show(words.Length > 1 ? UI.Find(words[1]) : UI, "");
 				break;
 			default:

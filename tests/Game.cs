@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using CyreLor;
 using CyreLor.UI;
 using TMPro;
@@ -60,4 +62,16 @@ public sealed class Game : IDisposable
 		foreach(var line in lines)
 			Host.Run(line);
 	}
+}
+
+/// <summary>Records the UI messages sent while it listens.</summary>
+public class Listener : ISubscriber
+{
+	readonly List<KeyValuePair<Message, object[]>> sent = new List<KeyValuePair<Message, object[]>>();
+
+	public Listener() { ExtensionsBase.AddSubscriber(StaticType.UI, this); }
+
+	public void Reaction(Message message, params object[] parameters) { sent.Add(new KeyValuePair<Message, object[]>(message, parameters)); }
+
+	public List<object[]> Of(Message message) { return sent.Where(s => s.Key == message).Select(s => s.Value).ToList(); }
 }

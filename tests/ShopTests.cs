@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using CyreLor;
 using CyreLor.FARM;
 using CyreLor.UI.FARM;
@@ -9,19 +10,6 @@ using Xunit;
 
 public class ShopTests
 {
-	class Opened : ISubscriber
-	{
-		public readonly List<object[]> Boxes = new List<object[]>();
-		public void Reaction(Message message, params object[] parameters) { if(message == Message.OpenBox) Boxes.Add(parameters); }
-	}
-
-	static Opened Listen()
-	{
-		var opened = new Opened();
-		ExtensionsBase.AddSubscriber(StaticType.UI, opened);
-		return opened;
-	}
-
 	static Transform Card(Game game, string line)
 	{
 		var old = game.Host.UI.Find("Card");
@@ -41,7 +29,7 @@ public class ShopTests
 	{
 		using(var game = new Game())
 		{
-			var opened = Listen();
+			var opened = new Listener();
 			var boxes = game.Datas<DataLootBoxesFarm>(ReferenceType.LootBox);
 			var common = game.Data<DataLootBoxFarm>(ReferenceType.LootBox, "lootBox.common");
 			common.Reward(null, game.Profile, 3);
@@ -50,12 +38,12 @@ public class ShopTests
 			for(var i = 0; i < 3; i++)
 				common.Buy(game.Profile, false, null);
 			Assert.Equal(0, boxes.Owned);
-			Assert.All(opened.Boxes, box => Assert.Equal("plants.carrot", ((DataPlant)box[0]).ReferenceId));
-			Assert.Same(common, opened.Boxes[0][1]);
+			Assert.All(opened.Of(Message.OpenBox), box => Assert.Equal("plants.carrot", ((DataPlant)box[0]).ReferenceId));
+			Assert.Same(common, opened.Of(Message.OpenBox)[0][1]);
 
 			game.Data<DataLootBoxFarm>(ReferenceType.LootBox, "lootBox.golden").Buy(game.Profile, false, null);
 			Assert.Equal(0, boxes.Owned);
-			Assert.Equal(4, opened.Boxes.Count);
+			Assert.Equal(4, opened.Of(Message.OpenBox).Count);
 
 			boxes.OneBought(true);
 			Assert.Equal(100, boxes.CurrentPrice);
@@ -134,7 +122,7 @@ public class ShopTests
 	{
 		using(var game = new Game())
 		{
-			var opened = Listen();
+			var opened = new Listener();
 			var boxes = game.Datas<DataLootBoxesFarm>(ReferenceType.LootBox);
 			boxes.AddLootBoxes(2);
 			var free = Card(game, "ItemShop Crops shop.lootBox.free");
@@ -162,7 +150,7 @@ public class ShopTests
 			game.Run("click Card/button");
 			Assert.Equal(0, game.Resource("gems").Value);
 			Assert.Equal(6, boxes.Owned);
-			Assert.Equal("lootBox.golden", ((Data)opened.Boxes[opened.Boxes.Count - 1][1]).ReferenceId);
+			Assert.Equal("lootBox.golden", ((Data)opened.Of(Message.OpenBox).Last()[1]).ReferenceId);
 			Assert.Equal(150, boxes.CurrentPrice);
 		}
 	}

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using CyreLor;
 using CyreLor.FARM;
 using CyreLor.UI;
@@ -8,12 +7,6 @@ using Xunit;
 
 public class WindowTests
 {
-	class Listener : ISubscriber
-	{
-		public readonly List<Message> Messages = new List<Message>();
-		public void Reaction(Message message, params object[] parameters) { Messages.Add(message); }
-	}
-
 	static DataSlotFarm ReadyWheat(Game game)
 	{
 		var wheat = game.Data<DataSlotFarm>(ReferenceType.Slots, "slots.wheat");
@@ -127,7 +120,6 @@ public class WindowTests
 		using(var game = new Game())
 		{
 			var listener = new Listener();
-			ExtensionsBase.AddSubscriber(StaticType.UI, listener);
 			ReadyWheat(game);
 			game.Run("send ToHarvest", "send HarvestAnimation PlantPair", "send HarvestAnimation PlantPair");
 			var tractor = game.Host.UI.Find("WindowBackground/cartParent/tractor");
@@ -140,9 +132,9 @@ public class WindowTests
 			Assert.Equal("UI/Icons/Elements/Cart_Full", game.Find<Image>("WindowBackground/cartIcon").overrideSprite.name);
 
 			game.Run("send SlotHarvested false");
-			Assert.DoesNotContain(Message.AllSlotsHarvested, listener.Messages);
+			Assert.Empty(listener.Of(Message.AllSlotsHarvested));
 			game.Run("send SlotHarvested true");
-			Assert.Contains(Message.AllSlotsHarvested, listener.Messages);
+			Assert.NotEmpty(listener.Of(Message.AllSlotsHarvested));
 
 			game.Run("send NextSeason");
 			Assert.Equal(-646, game.Find<RectTransform>("WindowBackground/tractor").anchoredPosition.x);
