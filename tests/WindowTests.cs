@@ -104,7 +104,8 @@ public class WindowTests
 		{
 			var farm = game.Datas<DataFarm>(ReferenceType.Farm);
 			Assert.Contains("Sound 5 playing", game.Output.ToString());
-			Assert.True(game.Resource("totalTime").Value > 0);
+			game.Run("wait 1");
+			Assert.Equal(2, game.Resource("totalTime").Value);
 			Assert.DoesNotContain("", game.Datas<DataQuestsFarm>(ReferenceType.Quests).ActiveItems);
 			Assert.True(farm.QuestTimes[2].Left > 0);
 			Assert.True(farm.Reference.TimeChainAds.Left > 0);
@@ -218,6 +219,11 @@ public class WindowTests
 			game.Run("click WindowIdleResult/btnAction");
 			Assert.Equal(Page.Base, game.UI.CurrentPage);
 			Assert.Equal(4, wheat.IncomeReady);
+
+			game.Run("send RequestPage IdleResult");
+			wheat.AddAdditionalProfit(1);
+			game.Run("wait 0.05");
+			Assert.Equal("5", game.Text("WindowIdleResult/val"));
 		}
 	}
 }

@@ -294,7 +294,7 @@ namespace CyreLor.UI.FARM
             Farm.UpdateNonIdleTimeStamp();
             Farm.ChainAdsCheck();
             Farm.QuestsCheck(Payer);
-            ((DataResource)totalTime.Data).Increment(Time.deltaTime);
+            ((DataResource)totalTime.Data).Increment(1);
         }
     }
 }

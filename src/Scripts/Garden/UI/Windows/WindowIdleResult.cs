@@ -44,7 +44,8 @@ namespace CyreLor.UI.FARM
             }
         }
         /// <summary>
-        /// Update shows live income until a doubling starts, after which the tween owns the label.
+        /// Update shows live income until a doubling starts, after which the tween owns the label
+        /// until the window is shown again.
         /// </summary>
         private bool actuateVal = true;
         private string resString = "";
@@ -63,6 +64,7 @@ namespace CyreLor.UI.FARM
         {
             base.AfterShow(parameters);
 
+            actuateVal = true;
             val.SetText(Farm.CurrentTotalReadyIncome.ToFormatNumberFarm());
             UpdateUI();
         }
