@@ -105,6 +105,12 @@ public class SlotTests
 
 			game.Data<DataTimeBonus>(ReferenceType.TimeBonuses, "timeBonuses.rain").Buy(game.Profile, true, null);
 			Assert.Equal(1.5, wheat.IncomeInterval);
+
+			var corn = Slot(game, "corn");
+			game.Data<DataBonusFarm>(ReferenceType.PermatentBonuses, "pBonus.slot.profits.corn").Reward(null, game.Profile);
+			game.Resource("gold").Increment(100);
+			corn.SetPlant("plants.corn", game.Profile);
+			Assert.Equal(10 * 1.5 * 2 * 3, corn.IncomeValue);
 		}
 	}
 
@@ -136,6 +142,8 @@ public class SlotTests
 
 			game.Run("send SiloReceived");
 			wheat.LastCollectedTS -= 30;
+			game.Resource("gold").Increment(500);
+			game.Data<DataBonusFarm>(ReferenceType.PermatentBonuses, "pBonus.automation.corn").Buy(game.Profile, false, null);
 			game.Restart();
 			Assert.True(game.Datas<DataSlotsFarm>(ReferenceType.Slots).IncomeIdle >= 20);
 			Assert.True(game.Active("WindowBackground/siloMoneyIcon"));

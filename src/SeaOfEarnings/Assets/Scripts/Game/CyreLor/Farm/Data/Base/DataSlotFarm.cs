@@ -118,9 +118,10 @@ namespace CyreLor.FARM
 		public double AddSeedsPrice(IPayer payer, long count = 1) { return CurrentPrice.GetAmount(payer, count); }
 		public double IncomeReady { get { return incomeReady + additionalProfits; } }
 		/// <summary>
-		/// Without automation income is not continuous, so the per-second rate is zero.
+		/// Without automation income is not continuous, and an empty slot earns nothing, so the
+		/// per-second rate is zero.
 		/// </summary>
-		public double IncomePerSecond { get { return Automation ? (IncomeValue / IncomeInterval) : 0; } }
+		public double IncomePerSecond { get { return Automation && IsFilled ? (IncomeValue / IncomeInterval) : 0; } }
 
 		public double IncomeValueGlobalMod { get { return ExtensionsBase.GetDatas<DataPlants>(ReferenceType.Plants).IncomeProfitGlobalMod; } }
 		public double IncomeIntervalGlobalMod { get { return ExtensionsBase.GetDatas<DataPlants>(ReferenceType.Plants).IncomeIntervalGlobalMod; } }
@@ -218,6 +219,7 @@ namespace CyreLor.FARM
 		public void SetPlant(string plantId, IPayer payer)
 		{
 			PlantId = plantId;
+			UpdateProfitsModBonuses();
 			// The first seed is paid for at StartPrice unless payment fails, yet the plant and
 			// state are set regardless.
 			AddSeeds(1, payer, false);
@@ -557,6 +559,7 @@ namespace CyreLor.FARM
 			profitsModSeedsCount = 1;
 			incomeReady = 0;
 			additionalProfits = 0;
+			notAutomatedIntervalCompleted = false;
 			State = SlotState.Disabled;
 
 			plantCountLastIntervalModConsidered = -1;
@@ -582,7 +585,7 @@ namespace CyreLor.FARM
 
 		public void MultiplyCurrentIncomeTemporarily(double coeff)
 		{
-			var prev = incomeReady;
+			var prev = IncomeReady;
 			// Scales ready plus extra income, then subtracts the extra so IncomeReady equals the
 			// scaled total.
 			incomeReady = IncomeReady * coeff - additionalProfits;
