@@ -135,7 +135,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			var component = Attach(type);
-			Awake(component);
+			Call(component, "Awake");
 			return component;
 		}
 
@@ -149,11 +149,12 @@ namespace UnityEngine
 			return component;
 		}
 
-		internal static void Awake(Component component)
+		/// <summary>Calls the component's own method of that name, as the engine calls Awake and OnDestroy.</summary>
+		internal static void Call(Component component, string name)
 		{
-			var awake = component.GetType().GetMethod("Awake", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			if(awake != null)
-				awake.Invoke(component, null);
+			var method = component.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if(method != null)
+				method.Invoke(component, null);
 		}
 
 		internal void MarkDestroyed()
@@ -162,8 +163,8 @@ namespace UnityEngine
 			foreach(var component in components)
 			{
 				component.destroyed = true;
-				if(component is MonoBehaviour)
-					Engine.behaviours.Remove((MonoBehaviour)component);
+				if(component is MonoBehaviour && Engine.behaviours.Remove((MonoBehaviour)component))
+					Call(component, "OnDestroy");
 			}
 			foreach(Transform child in transform)
 				child.gameObject.MarkDestroyed();
@@ -358,7 +359,7 @@ namespace UnityEngine
 						field.SetValue(component, value.Deserialize(field.FieldType, options));
 				}
 			}
-			GameObject.Awake(component);
+			GameObject.Call(component, "Awake");
 			return gameObject as T;
 		}
 

@@ -96,6 +96,11 @@ public class ShopTests
 			game.Run("click Card/button");
 			Assert.Equal(1, game.Data<DataTimeWarpFarm>(ReferenceType.TimeWarps, "timeWarps.7days").Count);
 			Assert.Equal(20, game.Resource("gems").Value);
+
+			var button = card.Find("button").GetComponent<Button>();
+			card.GetComponent<ItemShop>().DestroySelf();
+			game.Resource("gems").Increment(100);
+			Assert.False(button.interactable);
 		}
 	}
 

@@ -122,6 +122,8 @@ namespace CyreLor.UI.FARM
 		}
 		public void Initialize(params object[] parameters)
 		{
+			// The previous item's resource listener goes before the card takes a new item.
+			OnDestroy();
 			page = parameters.Get<Page>(0);
 			data = parameters.Get<IShopItemData>(0);
 			InitShopItem();
@@ -345,6 +347,12 @@ namespace CyreLor.UI.FARM
 		private void UpdateButton()
 		{
 			button.interactable = data.EnoughMoney;
+		}
+
+		void OnDestroy()
+		{
+			if (data != null && !data.IsPurchase)
+				data.Resource.OnChangedItem -= UpdateButton;
 		}
 
 
