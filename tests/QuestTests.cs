@@ -95,8 +95,9 @@ public class QuestTests
 	{
 		using(var game = new Game())
 		{
+			Grade(game.Data<DataQuestFarm>(ReferenceType.Quests, "quests.market")).Amount = 3;
 			game.Run("item ItemQuest 0 quests.market");
-			Assert.Equal("Sell at the market 0 times", game.Text("ItemQuest/text"));
+			Assert.Equal("Sell at the market 3 times", game.Text("ItemQuest/text"));
 		}
 	}
 }

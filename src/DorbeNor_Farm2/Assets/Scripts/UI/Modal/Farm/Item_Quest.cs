@@ -75,10 +75,10 @@ namespace CyreLor.UI.FARM
 			buttonAction.onClick.RemoveAllListeners();
 			buttonAction.onClick.AddListener(() =>
 			{
-				quest.Collect(Payer);
+				if (quest != null)
+					quest.Collect(Payer);
 			});
-			// With no quest the button still collects the captured null quest, but nothing else is
-			// drawn.
+			// With no quest the button collects nothing and nothing else is drawn.
 			if (quest == null)
 				return;
 
@@ -88,7 +88,8 @@ namespace CyreLor.UI.FARM
 			{
 				case "quests.market":
 
-					// count is always 0 here, so the market text always gets the zero form.
+					// The market text names the sales the quest asks for.
+					count = (int)((ReferenceQuestGrade)quest.Reference.Grades.Items[0]).Amount;
 					textVal = string.Format(textVal, ExtensionMethods.GetLocatizedInclination(count, "count", true));
 					break;
 
