@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
-	// Item_Silo imports this namespace and uses nothing from it.
+	// ItemSilo imports this namespace and uses nothing from it.
 	public class EventSystem { }
 }
 
