@@ -89,7 +89,7 @@ namespace CyreLor.UI.FARM
 				case "quests.market":
 
 					// The market text names the sales the quest asks for.
-					count = (int)((ReferenceQuestGrade)quest.Reference.Grades.Items[0]).Amount;
+					count = (int)quest.Reference.Grades.Items[0].Amount;
 					textVal = string.Format(textVal, ExtensionMethods.GetLocatizedInclination(count, "count", true));
 					break;
 
@@ -99,10 +99,10 @@ namespace CyreLor.UI.FARM
 
 			// Only the first grade is shown, and its rewards must hold at least two entries or the
 			// indexing throws.
-			ReferenceQuestGrade grade = (ReferenceQuestGrade)quest.Reference.Grades.Items[0];
+			ReferenceQuestGrade grade = quest.Reference.Grades.Items[0];
 
-			val1.SetText("x " + ((ReferenceRewardUniversal)grade.Rewards.Items[0]).Amount.ToString());
-			val2.SetText("x " + ((ReferenceRewardUniversal)grade.Rewards.Items[1]).Amount.ToString());
+			val1.SetText("x " + grade.Rewards.Items[0].Amount.ToString());
+			val2.SetText("x " + grade.Rewards.Items[1].Amount.ToString());
 
 			// The label is capped at the goal, e.g. 12 of 10 shows "10/10"; fillAmount needs no
 			// cap because Image clamps it to 0..1.

@@ -297,13 +297,13 @@ namespace CyreLor.UI.FARM
 			}
 			else if (data.IsTimeWarp)
 			{
-				text.SetText(string.Format(data.Name.Replace("name", "text").Translate(), (((ReferenceRewardEarning)data.TimeWarp.Reference.Reward).Seconds.GetTimeString(1, false, false, false, false, false, true))));
+				text.SetText(string.Format(data.Name.Replace("name", "text").Translate(), data.TimeWarp.Reference.Reward.Seconds.GetTimeString(1, false, false, false, false, false, true)));
 			}
 			else if (data.IsPurchase)
 			{
 				text.SetText(data.Name.Replace("name", "text").Translate());
 				// Gem packs read the amount from their first reward and must have one.
-				value.SetText(string.Format("stuff_gems".Translate(), (data.Purchase.Reference.Rewards.Items[0] as ReferenceRewardUniversal).Amount));
+				value.SetText(string.Format("stuff_gems".Translate(), data.Purchase.Reference.Rewards.Items[0].Amount));
 				price.SetText(data.Purchase.FullPrice);
 				price.rectTransform.anchoredPosition = new Vector2(0, price.rectTransform.anchoredPosition.y);
 

@@ -565,7 +565,7 @@ namespace CyreLor.FARM
 			plantCountLastIntervalModConsidered = -1;
 			plantCountLastProfitModConsidered = -1;
 
-			((ReferencePrice)Reference.Price).DiscountId = "";
+			Reference.Price.DiscountId = "";
 
 			if(OnClear != null)
 				OnClear();

@@ -41,7 +41,7 @@ namespace CyreLor.FARM
 		{
 			// Grants each filled slot its current per-second income times the reward's seconds, so
 			// manual slots gain nothing.
-			ExtensionsBase.GetDatas<DataSlotsFarm>(ReferenceType.Slots).TimeWarpIncome(((ReferenceRewardEarning)Reference.Reward).Seconds);
+			ExtensionsBase.GetDatas<DataSlotsFarm>(ReferenceType.Slots).TimeWarpIncome(Reference.Reward.Seconds);
 			// Count tracks how many warps have been granted.
 			Count++;
 			return true;

@@ -11,7 +11,7 @@ namespace CyreLor.FARM
 
 		public long Completed { get { return completed; } }
 
-		public new ReferenceQuestResource Reference { get { return (ReferenceQuestResource)base.Reference; } }
+		public new ReferenceQuestResource Reference { get { return base.Reference; } }
 
 		public DataQuestFarm(string id, IReference reference) : base(id, reference)
 		{

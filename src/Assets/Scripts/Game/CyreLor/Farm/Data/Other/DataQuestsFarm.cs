@@ -80,10 +80,10 @@ namespace CyreLor.FARM
 			{
 				var quest = GetItem<DataQuestFarm>(active1);
 				// Grade 0 is expected to hold gems as reward 0 and experience as reward 1.
-				var grade = (ReferenceQuestGrade)quest.Reference.Grades.Items[0];
+				var grade = quest.Reference.Grades.Items[0];
 
-				((ReferenceRewardUniversal)grade.Rewards.Items[0]).Amount = gems1;
-				((ReferenceRewardUniversal)grade.Rewards.Items[1]).Amount = exp1;
+				grade.Rewards.Items[0].Amount = gems1;
+				grade.Rewards.Items[1].Amount = exp1;
 				grade.Amount = amount1;
 
 				// Re-initialises the reference so the patched amounts take effect.
@@ -92,10 +92,10 @@ namespace CyreLor.FARM
 			if(!active2.IsNullOrEmpty())
 			{
 				var quest = GetItem<DataQuestFarm>(active2);
-				var grade = (ReferenceQuestGrade)quest.Reference.Grades.Items[0];
+				var grade = quest.Reference.Grades.Items[0];
 
-				((ReferenceRewardUniversal)grade.Rewards.Items[0]).Amount = gems2;
-				((ReferenceRewardUniversal)grade.Rewards.Items[1]).Amount = exp2;
+				grade.Rewards.Items[0].Amount = gems2;
+				grade.Rewards.Items[1].Amount = exp2;
 				grade.Amount = amount2;
 
 				quest.Reference.Init(null);
@@ -103,10 +103,10 @@ namespace CyreLor.FARM
 			if(!active3.IsNullOrEmpty())
 			{
 				var quest = GetItem<DataQuestFarm>(active3);
-				var grade = (ReferenceQuestGrade)quest.Reference.Grades.Items[0];
+				var grade = quest.Reference.Grades.Items[0];
 
-				((ReferenceRewardUniversal)grade.Rewards.Items[0]).Amount = gems3;
-				((ReferenceRewardUniversal)grade.Rewards.Items[1]).Amount = exp3;
+				grade.Rewards.Items[0].Amount = gems3;
+				grade.Rewards.Items[1].Amount = exp3;
 				grade.Amount = amount3;
 
 				quest.Reference.Init(null);
@@ -183,10 +183,10 @@ namespace CyreLor.FARM
 			}
 
 			var activeQuest = GetItem<DataQuestFarm>(ActiveItems[slot]);
-			var activeGrade = (ReferenceQuestGrade)activeQuest.Reference.Grades.Items[0];
+			var activeGrade = activeQuest.Reference.Grades.Items[0];
 
-			((ReferenceRewardUniversal)activeGrade.Rewards.Items[0]).Amount = gems[slot];
-			((ReferenceRewardUniversal)activeGrade.Rewards.Items[1]).Amount = exp[slot];
+			activeGrade.Rewards.Items[0].Amount = gems[slot];
+			activeGrade.Rewards.Items[1].Amount = exp[slot];
 			// The target is the rolled amount, as a reload restores it; progress counts from
 			// activation, as the quest measures it from its LastAmount.
 			activeGrade.Amount = amount;
