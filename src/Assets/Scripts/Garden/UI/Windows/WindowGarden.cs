@@ -41,19 +41,16 @@ namespace CyreLor.UI.FARM
                 transform.localScale = new Vector3(scale, scale, 1);
             }
 
-            DataSlotsFarm sFarm = GetDatas<DataSlotsFarm>(ReferenceType.Slots);
-            List<Data> l = new List<Data>();
-            l.AddRange(sFarm.Items);
             // Slots are created in reference Order, so Slot_0 is the lowest order, whatever the
             // item order in storage.
-            l = l.OrderBy(x => ((DataSlotFarm)x).Reference.Order).ToList();
-            for (int i = 0; i < l.Count; i++)
+            List<Data> orderedSlots = GetDatas<DataSlotsFarm>(ReferenceType.Slots).Items.OrderBy(x => ((DataSlotFarm)x).Reference.Order).ToList();
+            for (int i = 0; i < orderedSlots.Count; i++)
             {
-                IItemSlot slot = (IItemSlot)UIItemType.ItemSlot.Create(slotsParent, l[i]);
+                IItemSlot slot = (IItemSlot)UIItemType.ItemSlot.Create(slotsParent, orderedSlots[i]);
                 slot.Rect.gameObject.name = "Slot_" + i;
                 // Each slot is placed at its configured position; elementsSpacing is not used for
                 // layout.
-                slot.Rect.anchoredPosition = ((ReferenceSlotFarm)l[i].Reference).Position;
+                slot.Rect.anchoredPosition = ((ReferenceSlotFarm)orderedSlots[i].Reference).Position;
                 slots.Add(slot);
             }
         }

@@ -42,7 +42,6 @@ namespace CyreLor.UI.FARM
 		    // The level index comes from Int() and the sprite name is 1-based, so index 0 loads
 		    // "_1".
 		    int index = parameters.Int();
-		    DataSilo nextSilo = parameters.Get<DataSilo>(0);
 
 		    if (siloData.CurrentGrade >= index) //is Opened?
 		    {
