@@ -26,19 +26,19 @@ namespace CyreLor.UI.FARM
 
         private bool canDouble;
 
-        private double percent;
+        private double shownIncome;
         /// <summary>
         /// Each set redraws the value and plays a tick only when the formatted text changes, so the
         /// tween does not play a sound every frame.
         /// </summary>
-        private double Percent { get => percent;
+        private double ShownIncome { get => shownIncome;
             set
             {
                 string res = value.ToFormatNumberFarm();
                 if (res != resString)
                     Sounds.Play(soundScoreUp);
 
-                percent = value;
+                shownIncome = value;
                 resString = res;
                 val.SetText(resString);
             }
@@ -115,12 +115,12 @@ namespace CyreLor.UI.FARM
                 double newVal = Farm.CurrentTotalReadyIncome * 2;
                 // Restarts the daily cooldown so a second double cannot be granted before it ends.
                 Farm.Reference.TimeDailyDouble.Update();
-                Percent = Farm.CurrentTotalReadyIncome;
+                ShownIncome = Farm.CurrentTotalReadyIncome;
 
                 string tween = DOTween.To
                 (
-                    () => Percent,
-                    x => Percent = x,
+                    () => ShownIncome,
+                    x => ShownIncome = x,
                     newVal,
                     2.5f
                 );
