@@ -86,8 +86,8 @@ namespace CyreLor.UI.FARM
             // Starts a one-second tick running Update1s for as long as this window lives.
             InvokeRepeating("Update1s", 0, 1);
 
-            // A negative sleep timeout keeps the screen from dimming while the farm is open.
-            Screen.sleepTimeout = -1;
+            // Keeps the screen from dimming while the farm is open.
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
             float refRatio = UI.ReferencedResolution.x / UI.ReferencedResolution.y;
             float currRatio = (float)Screen.width / (float)Screen.height;
